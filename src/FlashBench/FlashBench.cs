@@ -826,8 +826,8 @@ namespace FlashBench
                 ErrorMessage = new StringBuilder();
             }
 
-            bw.ReportProgress(0, new bw_obj("开始极小文件的基准。写入 " + (test_size / (10 * 1048576)) + "MB 的文件。"));
             test_size = 5242880;
+            bw.ReportProgress(0, new bw_obj("开始极小文件的基准。写入 " + (test_size / 1048576) + "MB 的文件。"));
             CreateTestFile(testFilePath, (int)test_size / 1048576, ErrorMessage);
 
             // Very small phase: blocks of 16 KB down to 1 KB over a 5 MB file. The counts run 320
@@ -1029,7 +1029,7 @@ namespace FlashBench
             try
             {
 
-                TTransport socket = new TSocket("reportserver.example", 8001);
+                TTransport socket = new TSocket(Environment.GetEnvironmentVariable("FLASHBENCH_SERVER") ?? "reportserver.example", 8001);
                 TBinaryProtocol protocol = new TBinaryProtocol(socket);
 
                 FlashBenchServer.Client client = new FlashBenchServer.Client(protocol);
