@@ -53,14 +53,14 @@ namespace ReportServer
         private static string Save(PerformanceReport report)
         {
             StringBuilder text = new StringBuilder();
-            DeviceInfo device = report.Device ?? new DeviceInfo();
+            DeviceInfo device = report.Device;
             text.AppendLine("Vendor: " + device.Vendor);
             text.AppendLine("Product: " + device.Product);
             text.AppendLine("Model: " + device.Model);
             text.AppendLine("Serial: " + device.SerialNumber);
-            foreach (SpeedTestResult test in report.Tests ?? new System.Collections.Generic.List<SpeedTestResult>())
+            foreach (SpeedTestResult test in report.Tests)
             {
-                text.AppendLine((test.TestType == TestTypes.Write ? "write " : test.TestType == TestTypes.Read ? "read " : "type " + test.TestType + " ") + test.BlockSize + " bytes: " + test.Speed + " B/s");
+                text.AppendLine((SpeedTest.TestType)test.TestType + " " + test.BlockSize + " bytes: " + test.Speed + " B/s");
             }
             Directory.CreateDirectory("reports");
             string path = Path.GetFullPath(Path.Combine("reports", (Directory.GetFiles("reports").Length + 1) + ".txt"));

@@ -1,6 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
@@ -33,38 +33,32 @@ namespace FlashBench.Tests
             }, 30);
         }
 
-        private static PerformanceReport Report()
-        {
-            return new PerformanceReport
-            {
-                Device = new DeviceInfo { Vendor = "ACME", Product = "SPEEDSTICK", Model = "ACME SpeedStick", SerialNumber = Harness.Serial },
-                Tests = new List<SpeedTestResult>
-                {
-                    new SpeedTestResult { TestType = TestTypes.Write, BlockSize = 16777216, Speed = 12582912.25 },
-                    new SpeedTestResult { TestType = TestTypes.Read, BlockSize = 1024, Speed = 3145728.75 },
-                },
-            };
-        }
-
         [Fact]
-        public void SendReportSubmitsTheReportAndReturnsTheLinkToIt()
+        public void AfterARunTheReportIsSentAndItsLinkShown()
         {
             StartReportServer();
             Environment.SetEnvironmentVariable("FLASHBENCH_SERVER", "127.0.0.1");
             Harness.WriteWmi();
             Harness.OnUiThread(() =>
             {
-                FlashBench form = new FlashBench();
+                FlashBench form = Harness.OpenForm();
+                Harness.Field<CheckBox>(form, "cSendReport").Checked = true;
 
-                string link = form.SendReport(Report());
-                string second = form.SendReport(Report());
+                // The Report dialog that shows the link is closed too.
+                Harness.DismissingMessageBoxes(() =>
+                {
+                    Harness.Field<Button>(form, "bBenchmark").PerformClick();
+                    Harness.PumpUntil(() => Harness.Log(form).Contains("提交报告。[完成]"));
+                });
 
-                string saved = File.ReadAllText(new Uri(link).LocalPath);
-                Assert.Contains("ACME SpeedStick", saved);
-                Assert.Contains(12582912.25.ToString(), saved);
-                Assert.Contains(3145728.75.ToString(), saved);
-                Assert.NotEqual(link, second);
-                form.Dispose();
+                string[] log = Harness.Log(form);
+                string[] saved = File.ReadAllLines(new Uri(log.Single(line => line.StartsWith("链接: ")).Substring(4)).LocalPath);
+                Assert.Equal("Model: ACME SpeedStick", saved[2]);
+                Assert.Equal(4 + 30, saved.Length);
+                // The first saved speed is the average write with 16 MB blocks, as the log shows it.
+                double speed = double.Parse(saved[4].Split(' ')[3]);
+                Assert.Contains("16384k:6平均写入速度:" + (speed / 1048576).ToString("0.00") + "MB/秒", log);
+                form.Close();
             });
         }
 
@@ -78,7 +72,7 @@ namespace FlashBench.Tests
             {
                 FlashBench form = new FlashBench();
 
-                Assert.Equal("连接错误。", form.SendReport(Report()));
+                Assert.Equal("连接错误。", form.SendReport(new PerformanceReport()));
                 Assert.StartsWith("连接失败", Harness.Log(form)[2]);
                 form.Dispose();
             });
