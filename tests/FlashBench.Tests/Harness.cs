@@ -20,7 +20,7 @@ namespace FlashBench.Tests
     {
         public const string Serial = "4C530001230512345678";
 
-        public static string WriteWmi(string interfaceType = "USB", string pnpDeviceId = @"USBSTOR\DISK&VEN_ACME&PROD_SPEEDSTICK&REV_1.00\" + Serial + "&0")
+        public static void WriteWmi(string interfaceType = "USB", string pnpDeviceId = @"USBSTOR\DISK&VEN_ACME&PROD_SPEEDSTICK&REV_1.00\" + Serial + "&0")
         {
             string path = Path.Combine(Path.GetTempPath(), "flashbench-wmi.txt");
             File.WriteAllText(path, string.Join("\n",
@@ -37,7 +37,6 @@ namespace FlashBench.Tests
                 "[Win32_USBHub]",
                 "DeviceID=USB\\VID_0781&PID_5567\\" + Serial));
             Environment.SetEnvironmentVariable("WMI_REPOSITORY", path);
-            return path;
         }
 
         // One UI thread for every test, as the program has: Mono's WinForms synchronization context
