@@ -82,7 +82,7 @@ namespace FlashBench
             public bw_obj(List<SpeedTestResult> rslt, string msg)
             {
                 message = msg;
-                results = rslt;
+                results = new List<SpeedTestResult>(rslt);
             }
             public string message = "";
             public List<SpeedTestResult> results = new List<SpeedTestResult>();
@@ -557,6 +557,10 @@ namespace FlashBench
             {
                 LogMessage("已停止。");
             }
+            else if (e.Error != null)
+            {
+                LogMessage("错误：" + e.Error.Message);
+            }
             else
             {
                 LogMessage("基准完成。");
@@ -589,7 +593,7 @@ namespace FlashBench
                 this.Text = "USB Flash Benchmark";
                 this.Enabled = true;
             }
-            // These run for both outcomes, so after a stop or an error the form is usable again.
+            // These run for every outcome, so after a stop or an error the form is usable again.
             bBenchmark.Text = "重新启动基准";
             bBenchmark.Enabled = true;
             DeviceLetterBox.Enabled = true;
@@ -668,6 +672,7 @@ namespace FlashBench
                         e.Result = null;
                         e.Cancel = true;
                         bw.ReportProgress(0, new bw_obj("错误:" + ErrorMessage));
+                        DeleteTestFile(testFilePath, ErrorMessage);
                         return;
                     }
                     bw.ReportProgress(0, new bw_obj((test_block_size / 1024) + "k:" + test_count + "写入速度:" + ((test_block_size * test_count / writetime) / 1048576).ToString("0.00") + "MB/秒"));
@@ -711,6 +716,7 @@ namespace FlashBench
                         e.Result = null;
                         e.Cancel = true;
                         bw.ReportProgress(0, new bw_obj("错误：" + ErrorMessage));
+                        DeleteTestFile(testFilePath, ErrorMessage);
                         return;
                     }
                     bw.ReportProgress(0, new bw_obj((test_block_size / 1024) + "k:" + test_count + " 读取速度:" + ((test_block_size * test_count / readtime) / 1048576).ToString("0.00") + "MB/秒"));
@@ -733,7 +739,7 @@ namespace FlashBench
                 bw.ReportProgress(0, new bw_obj("错误：" + ErrorMessage));
                 // A fresh buffer keeps a delete error from being read as a benchmark failure by
                 // the next phase's checks.
-                ErrorMessage = new StringBuilder();
+                ErrorMessage = new StringBuilder(2048);
             }
             bw.ReportProgress(0, new bw_obj("开始小文件的基准。写入" + (test_size / (10 * 1048576)) + "MB 的文件。"));
             test_size = 10485760;
@@ -766,6 +772,7 @@ namespace FlashBench
                         e.Result = null;
                         e.Cancel = true;
                         bw.ReportProgress(0, new bw_obj("错误：" + ErrorMessage));
+                        DeleteTestFile(testFilePath, ErrorMessage);
                         return;
                     }
                     bw.ReportProgress(0, new bw_obj((test_block_size / 1024) + "k:" + test_count + " 写入速度：" + ((test_block_size * test_count / writetime) / 1048576).ToString("0.00") + "MB/秒"));
@@ -802,6 +809,7 @@ namespace FlashBench
                         e.Result = null;
                         e.Cancel = true;
                         bw.ReportProgress(0, new bw_obj("错误：" + ErrorMessage));
+                        DeleteTestFile(testFilePath, ErrorMessage);
                         return;
                     }
                     bw.ReportProgress(0, new bw_obj((test_block_size / 1024) + "k:" + test_count + " 读取速度:" + ((test_block_size * test_count / readtime) / 1048576).ToString("0.00") + "MB/秒"));
@@ -823,7 +831,7 @@ namespace FlashBench
             if (ErrorMessage.Length > 0)
             {
                 bw.ReportProgress(0, new bw_obj("错误：" + ErrorMessage));
-                ErrorMessage = new StringBuilder();
+                ErrorMessage = new StringBuilder(2048);
             }
 
             test_size = 5242880;
@@ -857,6 +865,7 @@ namespace FlashBench
                         e.Result = null;
                         e.Cancel = true;
                         bw.ReportProgress(0, new bw_obj("错误：" + ErrorMessage));
+                        DeleteTestFile(testFilePath, ErrorMessage);
                         return;
                     }
                     bw.ReportProgress(0, new bw_obj((test_block_size / 1024) + "k:" + test_count + " 写入速度：" + ((test_block_size * test_count / writetime) / 1048576).ToString("0.00") + "MB/秒"));
@@ -893,6 +902,7 @@ namespace FlashBench
                         e.Result = null;
                         e.Cancel = true;
                         bw.ReportProgress(0, new bw_obj("错误：" + ErrorMessage));
+                        DeleteTestFile(testFilePath, ErrorMessage);
                         return;
                     }
                     bw.ReportProgress(0, new bw_obj((test_block_size / 1024) + "k:" + test_count + " 读取速度:" + ((test_block_size * test_count / readtime) / 1048576).ToString("0.00") + "MB/秒"));
@@ -914,18 +924,18 @@ namespace FlashBench
             if (ErrorMessage.Length > 0) 
             {
                 bw.ReportProgress(0, new bw_obj("错误：" + ErrorMessage));
-                ErrorMessage = new StringBuilder();
+                ErrorMessage = new StringBuilder(2048);
             }
 
             PerformanceReport performanceReport = new PerformanceReport();
             DeviceInfo deviceInfo= new DeviceInfo();
-            // Vendor, product and model come from the editable boxes. The Detected* fields keep
-            // the values the device itself reported, so both versions are sent.
-            deviceInfo.Vendor = tVendor.Text.Trim();
+            // Vendor, product and model come from the editable boxes, read on the UI thread. The
+            // Detected* fields keep the values the device itself reported, so both versions are sent.
+            deviceInfo.Vendor = ((string)Invoke(new Func<string>(() => tVendor.Text))).Trim();
             deviceInfo.SerialNumber = ((USBInfo)(e.Argument))._serialNumber.Trim();
-            deviceInfo.Product = tProduct.Text.Trim();
+            deviceInfo.Product = ((string)Invoke(new Func<string>(() => tProduct.Text))).Trim();
             deviceInfo.Revision = ((USBInfo)(e.Argument))._revision.Trim();
-            deviceInfo.Model = tModel.Text.Trim();
+            deviceInfo.Model = ((string)Invoke(new Func<string>(() => tModel.Text))).Trim();
             deviceInfo.Size = Convert.ToInt64(((USBInfo)(e.Argument))._Size);
             deviceInfo.BpSector = Convert.ToInt32(((USBInfo)(e.Argument))._BytesPerSector);
             deviceInfo.DetectedVendor = ((USBInfo)(e.Argument))._vendor.Trim();

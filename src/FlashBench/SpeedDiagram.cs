@@ -36,6 +36,7 @@ namespace FlashBench
         public void UpdateData(List<SpeedTestResult> _results)
         {
             newspeeds.Clear();
+            newpoints.Clear();
 
             if (_results.Count > 0)
             {
@@ -157,7 +158,8 @@ namespace FlashBench
             whiteBrush.Dispose();
 
             //横线
-            Pen linePen = new Pen(new SolidBrush(Color.LightGray), 1);
+            Pen linePen = new Pen(Color.LightGray, 1);
+            SolidBrush textBrush = new SolidBrush(this.ForeColor);
             linePen.DashStyle = DashStyle.Dash;
             // This guard is needed because with step 0 the loop below would never end.
             if (maxspeed > 0)
@@ -165,7 +167,7 @@ namespace FlashBench
                 // Runs one step past maxspeed so the top grid line sits above the highest point.
                 for (double i = step; i <= maxspeed + step; i += step)
                 {
-                    g.DrawString(((i / 1048576).ToString() + "MB/秒"), this.Font, new SolidBrush(this.ForeColor), new PointF(5, plotArea.Y + plotArea.Height - 5 - Convert.ToInt64(i * (plotArea.Height / 5 / step))), StringFormat.GenericDefault);
+                    g.DrawString(((i / 1048576).ToString() + "MB/秒"), this.Font, textBrush, new PointF(5, plotArea.Y + plotArea.Height - 5 - Convert.ToInt64(i * (plotArea.Height / 5 / step))), StringFormat.GenericDefault);
                     g.DrawLine(linePen, new PointF(plotArea.X, plotArea.Y + plotArea.Height - Convert.ToInt64(i * (plotArea.Height / 5 / step))), new PointF(plotArea.X + plotArea.Width, plotArea.Y + plotArea.Height - Convert.ToInt64(i * (plotArea.Height / 5 / step))));
                 }
             }
@@ -189,7 +191,7 @@ namespace FlashBench
                     axisstring = size.ToString() + "B";
                 }
                 // Odd columns drop their label 10 px so neighbouring labels don't overlap.
-                g.DrawString(axisstring, this.Font, new SolidBrush(this.ForeColor), new PointF(plotArea.X + j * plotArea.Width / (xaxis.Count - 1) - 15, 10 * (j % 2) + plotArea.Y + plotArea.Height), StringFormat.GenericDefault);
+                g.DrawString(axisstring, this.Font, textBrush, new PointF(plotArea.X + j * plotArea.Width / (xaxis.Count - 1) - 15, 10 * (j % 2) + plotArea.Y + plotArea.Height), StringFormat.GenericDefault);
                 g.DrawLine(linePen, new PointF(plotArea.X + j * plotArea.Width / (xaxis.Count - 1), plotArea.Y), new PointF(plotArea.X + j * plotArea.Width / (xaxis.Count - 1), plotArea.Y + plotArea.Height));
                 ++j;
             }
@@ -237,6 +239,10 @@ namespace FlashBench
                     }
                 }
             }
+            linePen.Dispose();
+            textBrush.Dispose();
+            lines.Dispose();
+            pointBrush.Dispose();
         }
 
         private void SpeedDiagram_SizeChanged(object sender, EventArgs e)

@@ -87,13 +87,15 @@ namespace FlashBench
                 // Escapes backslashes and quotes so the serial can sit inside the double-quoted
                 // WQL literal.
                 string escapedSerial = _serialNumber.Replace("\\", "\\\\").Replace("\"", "\\\"");
-                // The LIKE pattern matches any hub whose DeviceID contains the serial. Each match
-                // overwrites VID and PID, so the last one wins.
+                // The LIKE pattern matches any hub whose DeviceID contains the serial. Only a hub
+                // whose last segment is the serial is parsed, and each one overwrites VID and PID,
+                // so the last one wins.
                 ManagementObjectSearcher USBHubSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_USBHub WHERE DeviceID LIKE \"%" + escapedSerial + "%\"");
 
                 foreach (ManagementObject diskObject in USBHubSearcher.Get())
                 {
-                    parseVIDPID(diskObject["DeviceID"].ToString());
+                    if (diskObject["DeviceID"].ToString().EndsWith("\\" + _serialNumber, StringComparison.OrdinalIgnoreCase))
+                        parseVIDPID(diskObject["DeviceID"].ToString());
                 }
             }
         }

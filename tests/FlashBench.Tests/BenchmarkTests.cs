@@ -36,6 +36,27 @@ namespace FlashBench.Tests
         }
 
         [Fact]
+        public void ARunThatThrowsIsLoggedAsAnErrorNotAsCompleted()
+        {
+            Harness.WriteWmi();
+            Harness.OnUiThread(() =>
+            {
+                FlashBench form = Harness.OpenForm();
+                // A drive whose format is unknown makes DoWork throw when it builds the report.
+                FlashBench.devices.Values.Single(device => device._driveLetter == "/:")._driveFormat = null;
+                Button benchmark = Harness.Field<Button>(form, "bBenchmark");
+
+                benchmark.PerformClick();
+                Harness.PumpUntil(() => benchmark.Text == "重新启动基准");
+
+                string[] log = Harness.Log(form);
+                Assert.DoesNotContain("基准完成。", log);
+                Assert.StartsWith("错误：", log[log.Length - 1]);
+                form.Close();
+            });
+        }
+
+        [Fact]
         public void StoppingARunDeletesTheTestFile()
         {
             Harness.WriteWmi();

@@ -83,6 +83,11 @@ namespace FlashBench.Tests
 
                 Assert.Equal(0, Count(chart, Color.Red, Plot) + Count(chart, Color.Green, Plot));
                 Assert.Equal(0, Count(chart, Color.LightGray, Strip));
+
+                // Curves of earlier data go once new data has no results for them.
+                chart.UpdateData(Results(20 * 1048576, 16 * 1048576));
+                chart.UpdateData(new List<SpeedTestResult>());
+                Assert.Equal(0, Count(chart, Color.Red, Plot) + Count(chart, Color.Green, Plot));
                 chart.Dispose();
             });
         }

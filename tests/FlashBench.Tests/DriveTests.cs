@@ -70,6 +70,19 @@ namespace FlashBench.Tests
         }
 
         [Fact]
+        public void AUsbDriveWithoutARealSerialTakesNoVidOrPidFromAnotherHub()
+        {
+            // Windows makes up the instance id "7&1A2B3C4D&0", so the serial is "7", which the
+            // other hub's id also contains.
+            Harness.WriteWmi(pnpDeviceId: @"USBSTOR\DISK&VEN_ACME&PROD_SPEEDSTICK&REV_1.00\7&1A2B3C4D&0");
+
+            USBInfo info = new USBInfo("/:", DriveType.Removable);
+
+            Assert.Equal("7", info._serialNumber);
+            Assert.Equal("", info._vid + info._pid);
+        }
+
+        [Fact]
         public void AUsbIdWithoutProductIsLoggedAsAnError()
         {
             Harness.WriteWmi(pnpDeviceId: @"USBSTOR\DISK&VEN_ACME&REV_1.00\" + Harness.Serial + "&0");
