@@ -44,7 +44,6 @@ namespace FlashBench
 
             foreach (ManagementObject partitionObject in partitionSearcher.Get())
             {
-                antArr = null;
                 string dVal = getValueInQuotes(partitionObject["Dependent"].ToString());
                 string aVal = getValueInQuotes(partitionObject["Antecedent"].ToString());
                 antArr = aVal.Split(new char[] { ',' });
@@ -92,10 +91,10 @@ namespace FlashBench
                 // so the last one wins.
                 ManagementObjectSearcher USBHubSearcher = new ManagementObjectSearcher("SELECT * FROM Win32_USBHub WHERE DeviceID LIKE \"%" + escapedSerial + "%\"");
 
-                foreach (ManagementObject diskObject in USBHubSearcher.Get())
+                foreach (ManagementObject hubObject in USBHubSearcher.Get())
                 {
-                    if (diskObject["DeviceID"].ToString().EndsWith("\\" + _serialNumber, StringComparison.OrdinalIgnoreCase))
-                        parseVIDPID(diskObject["DeviceID"].ToString());
+                    if (hubObject["DeviceID"].ToString().EndsWith("\\" + _serialNumber, StringComparison.OrdinalIgnoreCase))
+                        parseVIDPID(hubObject["DeviceID"].ToString());
                 }
             }
         }
@@ -137,8 +136,7 @@ namespace FlashBench
             // The serial is the last segment up to its first '&'. For example, "ABC123&0" gives
             // "ABC123".
             string[] SNArr = splitDeviceId[devIdValPos].Split(new char[] { '&' });
-            string serialNumber = SNArr[0];
-            _serialNumber = serialNumber;
+            _serialNumber = SNArr[0];
             // The VEN, PROD and REV keys must all be present in this segment.
             string[] venProdArr = splitDeviceId[devIdValPos-1].Split(new char[] { '&' });
 
@@ -161,16 +159,10 @@ namespace FlashBench
         /// </summary>
         private string getValueInQuotes(string inValue)
         {
-            string retVal ="";
-            int first = 0;
-            int second = 0;
+            int first = inValue.IndexOf("\"");
+            int second = inValue.IndexOf("\"",first+1);
 
-            first = inValue.IndexOf("\"");
-            second = inValue.IndexOf("\"",first+1);
-
-            retVal = inValue.Substring(first+1, second - first-1);
-
-            return retVal;
+            return inValue.Substring(first+1, second - first-1);
         }
     }
 }
