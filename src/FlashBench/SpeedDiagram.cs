@@ -44,15 +44,15 @@ namespace FlashBench
                 // block size keeps the last speed.
                 newspeeds[Color.Red] = new Dictionary<long, double>();
                 newspeeds[Color.Green] = new Dictionary<long, double>();
-                foreach (var results in _results)
+                foreach (var result in _results)
                 {
-                    if (results.TestType == (int)SpeedTest.TestType.WriteSequential)
+                    if (result.TestType == (int)SpeedTest.TestType.WriteSequential)
                     {
-                        newspeeds[Color.Red][results.BlockSize] = results.Speed;
+                        newspeeds[Color.Red][result.BlockSize] = result.Speed;
                     }
-                    if (results.TestType == (int)SpeedTest.TestType.ReadSequential)
+                    if (result.TestType == (int)SpeedTest.TestType.ReadSequential)
                     {
-                        newspeeds[Color.Green][results.BlockSize] = results.Speed;
+                        newspeeds[Color.Green][result.BlockSize] = result.Speed;
                     }
 				}
             }
@@ -88,17 +88,15 @@ namespace FlashBench
         {
             foreach (Dictionary<long, double> speeds in oldspeeds.Values)
             {
-                foreach (double val in speeds.Values)
+                foreach (double speed in speeds.Values)
                 {
-                    double speed = (double)val;
                     maxspeed = Math.Max(maxspeed, speed);
                 }
             }
             foreach (Dictionary<long, double> speeds in newspeeds.Values)
             {
-                foreach (double val in speeds.Values)
+                foreach (double speed in speeds.Values)
                 {
-                    double speed = (double)val;
                     maxspeed = Math.Max(maxspeed, speed);
                 }
             }
@@ -179,8 +177,7 @@ namespace FlashBench
                 string axisstring;
                 if (size >= 1048576)
                 {
-                    double q = size / 1048576;
-                    axisstring = (q).ToString() + "MB";
+                    axisstring = (size / 1048576).ToString() + "MB";
                 }
                 else if (size >= 1024)
                 {
