@@ -623,14 +623,13 @@ namespace FlashBench
             long test_size = 104857600;
             bw.ReportProgress(0, new bw_obj("正在基准" + ((USBInfo)e.Argument)._driveLetter + "(" + ((USBInfo)e.Argument)._serialNumber + ")"));
             bw.ReportProgress(0, new bw_obj("开始在" + DateTime.Now.ToString()));
-            speedResults = new List<SpeedTestResult>();
             StringBuilder ErrorMessage = new StringBuilder(2048);
 
             // The helper receives this path for create, read, write and delete, so every phase
             // reuses the same file in the drive's root.
             string testFilePath = ((USBInfo)e.Argument)._driveLetter + "\\test.tmp";
             bw.ReportProgress(0, new bw_obj("文件名: " + testFilePath));
-            bw.ReportProgress(0, new bw_obj("开始大文件的基准。写入 " + (test_size / (1048576)) + "MB 的文件。"));
+            bw.ReportProgress(0, new bw_obj("开始大文件的基准。写入 " + (test_size / 1048576) + "MB 的文件。"));
             CreateTestFile(testFilePath, (int)test_size / 1048576, ErrorMessage) ;
 
             // Large-file phase: i runs 14 down to 9, so blocks go 16 MB, 8 MB, 4 MB, 2 MB, 1 MB,
